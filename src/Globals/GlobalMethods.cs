@@ -89,15 +89,13 @@ namespace RalraLin.Globals
                         Log_Line += "\n        Solids Area changed from " + Before_Solid_Extent_Miles + " to " + Results_Solid_Extent_Miles;
                         Log_Line += "\n        Saved Model Settings";
                     }
-                    Log_Line += "\n    Finished Processing Model: " + myModel.ModelName;
                 }
                 catch (Exception E)
                 {
                     // A failure in one model is logged and the loop moves on to the next model.
                     Log_Line += "\n        Unforeseen error accured; " + E.Message.ToString();
                 }
-                // This runs after both success and failure, so a successful model gets two
-                // "Finished" lines.
+                // This runs after both success and failure.
                 Log_Line += "\n    Finished Processing Model: " + myModel.ModelName;
             }
             Log_Line += "\nFinished Processing File: " + myActiveDgnFile.GetFileName();

@@ -875,7 +875,7 @@ namespace RalraLin.ViewModels
                     if (newFolderPath == null)
                     {
                         folderPath = tempFolderPath;
-                        returncode = tempPWFolderID;
+                        PWFolderID = tempPWFolderID;
                         foundPWFolder = true; //Technicaly this is true, this is a path but not pw path, handled below
                     }
                     else
