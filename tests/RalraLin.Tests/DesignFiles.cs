@@ -35,6 +35,16 @@ namespace RalraLin.Tests
             return Directory.CreateTempSubdirectory("ralralin").FullName;
         }
 
+        /// <summary>
+        /// Writes a design file in a new folder and makes it the active file.
+        /// </summary>
+        public static string OpenActive(params string[] models)
+        {
+            string path = Write(NewFolder(), "active.dgn", models);
+            Assert.Equal(StatusInt.Success, Bentley.MstnPlatformNET.Session.Instance.NewDesignFile(path));
+            return path;
+        }
+
         public static List<DgnModel> ReadBack(string path)
         {
             DgnFile file = DgnFile.Create(DgnDocument.CreateForLocalFile(path), DgnFileOpenMode.ReadOnly).DgnFile;
