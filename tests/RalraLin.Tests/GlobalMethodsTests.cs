@@ -10,8 +10,7 @@ namespace RalraLin.Tests
         [Fact]
         public void ChangeModelUnitsConvertsEveryLoadedModelToInternationalFeetOnDisk()
         {
-            string path = DesignFiles.Write(DesignFiles.NewFolder(), "site.dgn", DesignFiles.MetricModel("Default"), DesignFiles.MetricModel("Sheet"));
-            Session.Instance.NewDesignFile(path);
+            string path = DesignFiles.OpenActive(DesignFiles.MetricModel("Default"), DesignFiles.MetricModel("Sheet"));
             DgnFile active = Session.Instance.GetActiveDgnFile();
             foreach (ModelIndex index in active.GetModelIndexCollection())
                 active.LoadRootModelById(out _, index.Id);
