@@ -912,6 +912,7 @@ namespace RalraLin.ViewModels
                     // Exactly one trailing backslash is kept. Other code joins paths on the
                     // assumption that it is there.
                     folderPath = fileDialog.FileName.TrimEnd(new char[] { '\\' }) + "\\";
+                    PWFolderID = -1;
                 }
             }
         }
@@ -1734,6 +1735,16 @@ namespace RalraLin.ViewModels
                         isActiveFile = false;
                         if (retStatus1 != StatusInt.Success)
                         {
+                            try
+                            {
+                                CurDgnFile.Release();
+                            }
+                            catch { }
+                            try
+                            {
+                                curDgnFileObj.Dispose();
+                            }
+                            catch { }
                             CurDgnFile = null;
                         }
                     }
@@ -1992,6 +2003,16 @@ namespace RalraLin.ViewModels
                             isActiveFile = false;
                             if (retStatus1 != StatusInt.Success)
                             {
+                                try
+                                {
+                                    CurDgnFile.Release();
+                                }
+                                catch { }
+                                try
+                                {
+                                    curDgnFileObj.Dispose();
+                                }
+                                catch { }
                                 CurDgnFile = null;
 
                                 // The check-out is released only when this run made it. A
