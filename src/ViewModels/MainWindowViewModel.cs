@@ -37,8 +37,7 @@ namespace RalraLin.ViewModels
         public static extern long mdlSystem_getBatchProcessingState();
 
         /// <summary>
-        /// Values follow declaration order from 0, so Processing is 1. setupFilesForProcess relies
-        /// on that number.
+        /// Values follow declaration order from 0, so Processing is 1.
         /// </summary>
         private enum PROCESSSTATE : long
         {
@@ -1506,12 +1505,11 @@ namespace RalraLin.ViewModels
                     // remembered so it can be reopened.
                     _orgOpenedFile = Bentley.MstnPlatformNET.Session.Instance.GetActiveDgnFile().GetFileName();
                     procState = mdlSystem_getBatchProcessingState();
-                    // Compared with 1, which is PROCESSSTATE_Processing by the enum's order. The
-                    // state is set only when it is not already on, and only then restored at the
-                    // end.
-                    if (procState != 1)
+                    // The state is set only when it is not already on, and only then restored
+                    // at the end.
+                    if (procState != (long)PROCESSSTATE.PROCESSSTATE_Processing)
                     {
-                        mdlSystem_setBatchProcessingState(1, 0);
+                        mdlSystem_setBatchProcessingState((long)PROCESSSTATE.PROCESSSTATE_Processing, 0);
                         openedfileforprocessing = true;
                     }
                 }
