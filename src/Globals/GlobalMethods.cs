@@ -93,7 +93,7 @@ namespace RalraLin.Globals
                 catch (Exception E)
                 {
                     // A failure in one model is logged and the loop moves on to the next model.
-                    Log_Line += "\n        Unforeseen error accured; " + E.Message.ToString();
+                    Log_Line += "\n        Unforeseen error accured; " + E.Message;
                 }
                 // This runs after both success and failure.
                 Log_Line += "\n    Finished Processing Model: " + myModel.ModelName;

@@ -1085,7 +1085,6 @@ namespace RalraLin.ViewModels
                 if (gcsForm.SelectedGCS != null)
                 {
                     DgnGCS itemGCS = new DgnGCS(gcsForm.SelectedGCS.Peer);
-                    string gcsKey = gcsForm.SelectedGCS.Name;
 
                     GCS = new GCSClass() { GCS = itemGCS, GCSName = gcsForm.SelectedGCS.Name };
 
@@ -1148,7 +1147,6 @@ namespace RalraLin.ViewModels
                 if (gcsForm.SelectedGCS != null)
                 {
                     DgnGCS itemGCS = new DgnGCS(gcsForm.SelectedGCS.Peer);
-                    string gcsKey = gcsForm.SelectedGCS.Name;
 
                     OrgGCS = new GCSClass() { GCS = itemGCS, GCSName = gcsForm.SelectedGCS.Name };
 
@@ -1700,8 +1698,7 @@ namespace RalraLin.ViewModels
                 if (canOpen == true)
                 {
                     //Opened the file manually for processing
-                    DgnFileOwner curDgnFileObjDum = DgnFile.Create(DgnDocument.CreateForLocalFile(COFileName.ToString()), DgnFileOpenMode.ReadOnly);
-                    curDgnFileObj = curDgnFileObjDum;
+                    curDgnFileObj = DgnFile.Create(DgnDocument.CreateForLocalFile(COFileName.ToString()), DgnFileOpenMode.ReadOnly);
                     CurDgnFile = curDgnFileObj.DgnFile;
 
 
@@ -1968,8 +1965,7 @@ namespace RalraLin.ViewModels
                     else
                     {
 
-                        DgnFileOwner curDgnFileObjDum = DgnFile.Create(DgnDocument.CreateForLocalFile(COFileName.ToString()), DgnFileOpenMode.ReadWrite);
-                        curDgnFileObj = curDgnFileObjDum;
+                        curDgnFileObj = DgnFile.Create(DgnDocument.CreateForLocalFile(COFileName.ToString()), DgnFileOpenMode.ReadWrite);
                         CurDgnFile = curDgnFileObj.DgnFile;
 
 
@@ -2745,7 +2741,6 @@ namespace RalraLin.ViewModels
                             newMasterUnit = MasterUnit.unitDef;
                             if (newMasterUnit != null)
                             {
-                                newMasterUnit.GetName(false, true);
                                 if (cur_MasterUnit.unitNamePlural.ToUpper() == newMasterUnit.GetName(false, true).ToUpper())
                                 {
                                     change_MasterUnit = false;
