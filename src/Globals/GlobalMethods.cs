@@ -38,22 +38,22 @@ namespace RalraLin.Globals
                     PrecisionFormat Before_Accuracy = modelInfo.LinearPrecision;
 
                     // 2) Set the Unit Definition and working units  For International Feet
-                    UnitListItem[] usfUnits = UnitDefinition.BuildUnitListForUI(null, null, UnitBase.Meter, false, false, false);
+                    UnitListItem[] unitList = UnitDefinition.BuildUnitListForUI(null, null, UnitBase.Meter, false, false, false);
 
                     // Names are compared without case; if either unit is missing, the model is
                     // left unchanged.
-                    UnitListItem usFeetUnitDef = usfUnits.FirstOrDefault(x => x.m_name.ToUpper() == "International Feet".ToUpper());
-                    UnitListItem usInchesUnitDef = usfUnits.FirstOrDefault(x => x.m_name.ToUpper() == "International Inches".ToUpper());
+                    UnitListItem internationalFeetUnitDef = unitList.FirstOrDefault(x => x.m_name.ToUpper() == "International Feet".ToUpper());
+                    UnitListItem internationalInchesUnitDef = unitList.FirstOrDefault(x => x.m_name.ToUpper() == "International Inches".ToUpper());
 
-                    if (usFeetUnitDef == null || usInchesUnitDef == null)
+                    if (internationalFeetUnitDef == null || internationalInchesUnitDef == null)
                         Log_Line += "\n        International Feet Unit NOT FOUND, no changes made to this model";
                     else
                     {
                         // 3) Set the model unit defintion (International Feet)
-                        modelInfo.SetStorageUnit(usFeetUnitDef.m_unitDef, 12000);
+                        modelInfo.SetStorageUnit(internationalFeetUnitDef.m_unitDef, 12000);
                         // The storage unit must be set first, at 12000 UORs per foot, or the
                         // working units would refer to the old storage unit.
-                        modelInfo.SetWorkingUnits(usFeetUnitDef.m_unitDef, usInchesUnitDef.m_unitDef);
+                        modelInfo.SetWorkingUnits(internationalFeetUnitDef.m_unitDef, internationalInchesUnitDef.m_unitDef);
                         modelInfo.LinearPrecision = PrecisionFormat.Decimal4Places;
 
                         // 4) Save the changes.

@@ -2528,14 +2528,14 @@ namespace RalraLin.ViewModels
             #endregion
 
             #region AppendLog
-            string tempDirectory = System.IO.Path.GetTempPath();
-            tempDirectory += "RalraLin.txt";
+            string logFilePath = System.IO.Path.GetTempPath();
+            logFilePath += "RalraLin.txt";
 
 
             // The log collection is cleared only when Apply starts. The file is appended with
             // every entry from the run so far, so in folder mode each processed file writes the
             // earlier files' entries again.
-            using (TextWriter file = new StreamWriter(tempDirectory, true))
+            using (TextWriter file = new StreamWriter(logFilePath, true))
             {
                 foreach (Logger curlog in log)
                 {
@@ -2543,7 +2543,7 @@ namespace RalraLin.ViewModels
                 }
             }
 
-            log.Add(new Logger() { Type = LogTypes.Message, BrushColor = Brushes.White, message = "    Updated Log file with results, " + tempDirectory });
+            log.Add(new Logger() { Type = LogTypes.Message, BrushColor = Brushes.White, message = "    Updated Log file with results, " + logFilePath });
 
             #endregion
         }
@@ -2582,12 +2582,12 @@ namespace RalraLin.ViewModels
                 // original GCS" and the "only if original GCS is" filter see the GCS from before
                 // removal. If the same model name appears more than once, the last matching entry
                 // wins.
-                foreach (COMGCSClass curGCSList in OrgGCSList)
+                foreach (COMGCSClass curStoredGCS in OrgGCSList)
                 {
-                    if (curGCSList.ModelName == curModel.ModelName)
+                    if (curStoredGCS.ModelName == curModel.ModelName)
                     {
-                        curOldModelGCS.GCSName = curGCSList.GCSName;
-                        curOldModelGCS.GCS = curGCSList.dgnGCS;
+                        curOldModelGCS.GCSName = curStoredGCS.GCSName;
+                        curOldModelGCS.GCS = curStoredGCS.dgnGCS;
                     }
                 }
                 #endregion populate GCS Stored
